@@ -156,18 +156,18 @@ public class EnemyBase : SpaceActor
             switch(Random.Range(0, 10))
             {
                 case 0:
-                    SpawnItem(pos, "Upgrade", 1);
+                    Tools.SpawnItem(pos, "Upgrade", 1, timeToRepairTurret);
                     break;
                 case 1:
-                    SpawnItem(pos, "Health", 1);
+                    Tools.SpawnItem(pos, "Health", 1, timeToRepairTurret);
                     break;
                 case 2:
                 case 3:
                 case 4:
-                    SpawnItem(pos, "Uranium", Random.Range(5, 20)); 
+                    Tools.SpawnItem(pos, "Uranium", Random.Range(5, 20), timeToRepairTurret); 
                     break;
                 default:
-                    SpawnItem(pos, "Ore", Random.Range(5, 50));
+                    Tools.SpawnItem(pos, "Ore", Random.Range(5, 50), timeToRepairTurret);
                     break;
             }
         }

@@ -71,7 +71,7 @@ public static class GameScene
         motherShip.MySide = AISide.Blue;
 
         GameObject enemy = new GameObject("EnemyBase");
-        enemy.transform.position = new Vector3(0, 60, 1000);
+        enemy.transform.position = new Vector3(0, 120, 1000);
         SphereCollider hull = enemy.AddComponent<SphereCollider>();
         hull.radius = 30;
         enemy.AddComponent<Damager>().MaxHitPoints = 500;
@@ -82,8 +82,8 @@ public static class GameScene
         enemyBase.ToDetach = new GameObject[] { Child(enemy, "Antenna", 0, 35, 0) };
         Mount(enemy, 32, turretPrefab);
         Detector<ShipDetector>(enemy, 120);
-        MakeShip("Enemy1", enemy, new Vector3(-40, 100, 1000)).gameObject.AddComponent<AIController>();
-        MakeShip("Enemy2", enemy, new Vector3(40, 100, 1000)).gameObject.AddComponent<AIController>();
+        MakeShip("Enemy1", enemy, new Vector3(-40, 160, 1000)).gameObject.AddComponent<AIController>();
+        MakeShip("Enemy2", enemy, new Vector3(40, 160, 1000)).gameObject.AddComponent<AIController>();
         enemyBase.MySide = AISide.Red;
     }
 
@@ -173,7 +173,7 @@ public static class GameScene
     static GameObject Loot(string id)
     {
         GameObject go = new GameObject(id);
-        Body(go, 6, true).drag = 1;
+        Body(go, 15, true).drag = 3;
         go.AddComponent<Pickup>().PickupID = id;
         return Engine.Prefab(go);
     }

@@ -31,7 +31,7 @@ public class Ship : SpaceActor
     public SpaceActor frontalActor;
     public float frontalDistance;
 
-    const float thrustPower = 30f;
+    const float thrustPower = 60f;
     const float shootCooldown = 0.2f;
     // Shots start this far ahead, clear of the ship itself.
     const float muzzleDistance = 8f;

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: the frame loop that the host drives, the messages it sends by name,
 // and the engine's small services (time, random numbers, log, input, preferences).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
@@ -248,8 +247,8 @@ namespace UnityEngine
             }
         }
 
-        // Unity's clone: fresh components, public fields copied, references into the original hierarchy
-        // pointed at their clones, delegates left out; the clone wakes at once.
+        // Unity's clone: fresh components, public values, objects and arrays of objects copied, references
+        // into the original hierarchy pointed at their clones, delegates left out; the clone wakes at once.
         internal static Object Instantiate(Object original, Vector3? position, Quaternion rotation)
         {
             GameObject source = original is GameObject ? (GameObject)original : ((Component)original).gameObject;
@@ -319,19 +318,6 @@ namespace UnityEngine
                         array.SetValue(Remap(array.GetValue(i), map), i);
                     }
                     field.SetValue(to, array);
-                }
-                else if (value is IList && !(value is Array) && type.IsGenericType)
-                {
-                    IList list = (IList)Activator.CreateInstance(type);
-                    foreach (object item in (IList)value)
-                    {
-                        list.Add(Remap(item, map));
-                    }
-                    field.SetValue(to, list);
-                }
-                else if (value is Array && type.GetElementType().IsValueType)
-                {
-                    field.SetValue(to, ((Array)value).Clone());
                 }
             }
             FillEmptyFields(to);

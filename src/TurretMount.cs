@@ -54,6 +54,8 @@ public class TurretMount : MonoBehaviour
         {
             return;
         }
+        // A dead turret not yet taken off goes first, so the counts stay right.
+        DespawnTurret();
         GameObject obj = Instantiate(TurretPrefab, transform.position, transform.rotation) as GameObject;
         obj.transform.parent = transform;
         MyTurret = obj.GetComponent<Turret>();

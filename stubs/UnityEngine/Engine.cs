@@ -89,6 +89,7 @@ namespace UnityEngine
         {
             go.inScene = false;
             scene.Remove(go);
+            sleeping.RemoveAll(c => c.gameObject == go);
             foreach (Transform child in go.transform.children)
             {
                 Prefab(child.gameObject);

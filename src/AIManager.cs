@@ -164,8 +164,7 @@ public class AIManager : MonoBehaviour {
 
             if(angle != 0)
             {
-                Quaternion toRot = Quaternion.LookRotation(toTarget);
-                float dot = Quaternion.Angle(toRot, attacker.MyTrans.rotation); 
+                float dot = Vector3.Angle(toTarget, attacker.MyTrans.forward);
                 if(dot > angle)
                 {
                     continue;

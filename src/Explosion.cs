@@ -48,8 +48,8 @@ public class Explosion : TimedPoolable
                 ignoreList.Add(damager);
             }
         }
-        // The outer ring damages those not already hit; damage is Strength*2*Distance/d, so with
-        // 20 and 20 a target 30 away takes about 26.7.
+        // The outer ring damages those not already hit; damage is Strength*Distance/d, so with
+        // 20 and 20 a target 30 away takes about 13.3.
         cols = Physics.OverlapSphere(pos, Distance * 2);
         foreach (Collider col in cols)
         {
@@ -65,7 +65,7 @@ public class Explosion : TimedPoolable
                     continue;
                 }
                 float str = Vector3.Distance(pos, col.gameObject.transform.position);
-                str = this.Strength * 2 * Distance / str;
+                str = this.Strength * Distance / str;
                 damager.OnDamage(str, Shooter);
                 ignoreList.Add(damager);
             }

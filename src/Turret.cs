@@ -53,7 +53,7 @@ public class Turret : SpaceActor
         }
         Quaternion aim = Quaternion.LookRotation(target.MyTrans.position - MyTrans.position);
         MyTrans.rotation = Quaternion.RotateTowards(MyTrans.rotation, aim, turnSpeed * Time.deltaTime);
-        if (fireTimer < 0 && Quaternion.Angle(MyTrans.rotation, aim) < aimAngle)
+        if (fireTimer < 0 && Vector3.Angle(MyTrans.forward, aim * Vector3.forward) < aimAngle)
         {
             fireTimer = fireCooldown;
             Missile shot = SpawnManager.Spawn("Gunshot", MyTrans.position + MyTrans.forward * muzzleDistance, MyTrans.rotation) as Missile;

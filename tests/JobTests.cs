@@ -54,6 +54,8 @@ public class JobTests
 
         Assert.Same(aside, AIManager.GetTarget(me));
         Assert.Same(ahead, AIManager.GetMissileTarget(me));
+        me.transform.rotation = Quaternion.AngleAxis(90, Vector3.forward);
+        Assert.Same(ahead, AIManager.GetMissileTarget(me));
         List<HUDRadar.RadarIcon> icons = new List<HUDRadar.RadarIcon>();
         AIManager.FillRadarInfo(icons, me, 1000);
         Assert.Equal(new string[] { "M", "A", "F", "B" }, icons.ConvertAll(i => i.Text).ToArray());

@@ -62,7 +62,7 @@ public class RuleTests
         Engine.Step();
         Assert.Equal(80, inner.HitPoints, 3);
         Assert.Equal(80, twoColliders.HitPoints, 3);
-        Assert.Equal(100 - 20 * 2 * 20 / 30f, outer.HitPoints, 3);
+        Assert.Equal(100 - 20 * 20 / 30f, outer.HitPoints, 3);
         Assert.Equal(100, far.HitPoints);
     }
 

@@ -24,7 +24,7 @@ public class Gunshot : Missile
         
         // Sparks are oriented along the surface normal of the first contact.
         SpawnManager.Spawn("Sparks", 
-                new Vector3(col.contacts[0].point.x, col.contacts[0].point.y, col.contacts[0].point.z), 
+                col.contacts[0].point, 
                 Quaternion.FromToRotation(Vector3.up, col.contacts[0].normal));
 
         base.OnCollisionEnter(col);

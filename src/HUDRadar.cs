@@ -112,7 +112,7 @@ public class HUDRadar : MonoBehaviour
         Color col = GUI.color;
         float width = Screen.width * (1 - _radarSizeMod);
         float height = 0;
-        float size = Screen.width * _radarSizeMod; ;
+        float size = Screen.width * _radarSizeMod;
         float sizeHeight = size;
         
         GUI.BeginGroup(new Rect(width, height, size, sizeHeight), GUI.skin.box);

@@ -30,9 +30,9 @@ public class HealthBar : MonoBehaviour {
         // Empties the bar while no player ship exists.
         if(target == null)
         {
-            Rect rrr = bar.pixelInset;
-            rrr.width = 0;
-            bar.pixelInset = rrr;
+            Rect r = bar.pixelInset;
+            r.width = 0;
+            bar.pixelInset = r;
             lastHP = float.NaN;
         }
         else if(lastHP != target.MyShip.MyDamager.HitPoints)

@@ -13,7 +13,7 @@ public class HomingMissile : Missile
     /// <summary>
     /// Damps only local x and y, so sideways drift is killed while forward speed is untouched.
     /// </summary>
-    Vector3 MovementDrag = new Vector3(3.000f, 3.000f, 0.000f);
+    Vector3 MovementDrag = new Vector3(3f, 3f, 0f);
 
 	// Use this for initialization
     public override void Start()

@@ -65,7 +65,7 @@ public class MusicPlayer : MonoBehaviour
 	{
 		
 		// Unset preferences fall back to music on at full volume.
-		MusicEnabled = PlayerPrefs.GetInt ("MusicEnabled", 1) == 1 ? true : false;
+		MusicEnabled = PlayerPrefs.GetInt ("MusicEnabled", 1) == 1;
 		mVolume = PlayerPrefs.GetFloat ("MusicVolume", mVolume);
 	}
 	

@@ -64,8 +64,7 @@ public class Explosion : TimedPoolable
                 {
                     continue;
                 }
-                float str = Vector3.Distance(pos, col.gameObject.transform.position);
-                str = this.Strength * Distance / str;
+                float str = Strength * Distance / Vector3.Distance(pos, col.gameObject.transform.position);
                 damager.OnDamage(str, Shooter);
                 ignoreList.Add(damager);
             }

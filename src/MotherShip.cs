@@ -80,7 +80,7 @@ public class MotherShip : SpaceActor
 	/// </summary>
 	public float Credits {
 		get {
-			return (float) Inventory["Credits"] * 0.01f;
+			return Inventory["Credits"] * 0.01f;
 		}
 		set {
 			Inventory["Credits"] = (int)(value * 100);
@@ -113,11 +113,7 @@ public class MotherShip : SpaceActor
 	/// </summary>
 	public int RespawnCount {
 		get {
-			int ore=OreCount;
-			int uran=UranCount;
-			int oreCount = ore / 200;
-			int uranCount = uran / 10;
-			return Mathf.Min(oreCount, uranCount);
+			return Mathf.Min(OreCount / 200, UranCount / 10);
 		}
 	}
 

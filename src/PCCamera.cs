@@ -63,8 +63,7 @@ public class PCCamera : MonoBehaviour {
 		motherShipReportTimer -= Time.deltaTime;
 		if (target != null)
 		{
-			Vector3 pos = target.MyShip.MyTrans.position;
-			myTrans.position = pos;
+			myTrans.position = target.MyShip.MyTrans.position;
 			myTrans.rotation = target.MyShip.MyTrans.rotation;
 			
 			SpeedEmitor.emit = (target.MyShip.CurrentSpeed.sqrMagnitude > 2);
@@ -107,8 +106,7 @@ public class PCCamera : MonoBehaviour {
 		if(ConsoleMessages.Count>0)
 		{
 			StringBuilder builder=new StringBuilder();
-			var arr=ConsoleMessages.ToArray();
-			foreach (var item in arr) {
+			foreach (var item in ConsoleMessages) {
 				builder.AppendLine(item);
 			}
 			consoleMessage=builder.ToString();

@@ -25,7 +25,7 @@ public class AIController : MonoBehaviour
     }
     public Ship MyShip;
 
-    private float RespawnTimer = 30;
+    private float RespawnTime = 30;
     private float TimeToDodge = 1f;
 
     private SpaceActor Target;
@@ -53,7 +53,7 @@ public class AIController : MonoBehaviour
         {
             isDeath = true;
             PCCamera.Message("Poor enemy just died....");
-            respawnTimer = RespawnTimer;
+            respawnTimer = RespawnTime;
         };
         
     }
@@ -144,7 +144,7 @@ public class AIController : MonoBehaviour
             return;
         }
 
-        MyShip.MoveControl = new Vector3(0f, 0f, 1f);
+        MyShip.MoveControl = Vector3.forward;
         if (MyShip.CurrentDetectors.Count > 0)
         {
             
@@ -195,7 +195,7 @@ public class AIController : MonoBehaviour
         }
         if(Target == null)
         {
-            MyShip.MoveControl = new Vector3(0f, 0f, 0f);
+            MyShip.MoveControl = Vector3.zero;
             return;
         }
         

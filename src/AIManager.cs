@@ -164,8 +164,8 @@ public class AIManager : MonoBehaviour {
 
             if(angle != 0)
             {
-                float dot = Vector3.Angle(toTarget, attacker.MyTrans.forward);
-                if(dot > angle)
+                float offAngle = Vector3.Angle(toTarget, attacker.MyTrans.forward);
+                if(offAngle > angle)
                 {
                     continue;
                 }

@@ -7,6 +7,7 @@ using UnityEngine;
 public class EnemyBase : SpaceActor
 {
     const float timeToRepairTurret = 30f;
+    const float lootRadius = 30f;
     public override AISide MySide
     {
         // Setting the side propagates to every turret mount and owned ship so they stay on the
@@ -137,9 +138,8 @@ public class EnemyBase : SpaceActor
         {
             return;
         }
-        // Scatters loot within a sphere of radius 30 (the repair time constant used as a distance)
-        // and 10 units up.
-        Vector3 p = pos + Random.insideUnitSphere * timeToRepairTurret;
+        // Scatters loot within a sphere of radius 30 and 10 units up.
+        Vector3 p = pos + Random.insideUnitSphere * lootRadius;
         p.y += 10;
         Pickup pick = SpawnManager.Spawn(id, p) as Pickup;
         pick.rigidbody.velocity = new Vector3(Random.Range(-5, 5), Random.Range(20, 30), Random.Range(-5, 5));
@@ -156,18 +156,18 @@ public class EnemyBase : SpaceActor
             switch(Random.Range(0, 10))
             {
                 case 0:
-                    Tools.SpawnItem(pos, "Upgrade", 1, timeToRepairTurret);
+                    Tools.SpawnItem(pos, "Upgrade", 1, lootRadius);
                     break;
                 case 1:
-                    Tools.SpawnItem(pos, "Health", 1, timeToRepairTurret);
+                    Tools.SpawnItem(pos, "Health", 1, lootRadius);
                     break;
                 case 2:
                 case 3:
                 case 4:
-                    Tools.SpawnItem(pos, "Uranium", Random.Range(5, 20), timeToRepairTurret); 
+                    Tools.SpawnItem(pos, "Uranium", Random.Range(5, 20), lootRadius); 
                     break;
                 default:
-                    Tools.SpawnItem(pos, "Ore", Random.Range(5, 50), timeToRepairTurret);
+                    Tools.SpawnItem(pos, "Ore", Random.Range(5, 50), lootRadius);
                     break;
             }
         }

@@ -192,7 +192,7 @@ public class MotherShip : SpaceActor
 		workingTurrets = 0;
 		foreach (var item in allTurrets) {
 			item.MySide = MySide;
-			item.OnTurretDestroyed=(TurretMount mout, Turret turr)=>{
+			item.OnTurretDestroyed=(TurretMount mount, Turret turr)=>{
 				workingTurrets--;
                 // Starts the countdown only if none is running, so losing several turrets does not
                 // push the next repair back.

@@ -199,20 +199,19 @@ public class AIController : MonoBehaviour
             return;
         }
         
-        Vector3 tPos = Target.MyTrans.position;
-        Vector3 to2 = tPos - MyShip.MyTrans.position;
+        Vector3 toTarget = Target.MyTrans.position - MyShip.MyTrans.position;
 
-        if (float.IsNaN(to2.x))
+        if (float.IsNaN(toTarget.x))
         {
             Debug.LogError("To target damaged", this);
             return;
         }
-        Quaternion rot2 = Quaternion.RotateTowards(MyShip.MyTrans.rotation, Quaternion.LookRotation(to2, Vector3.up), 60 * Time.deltaTime);
-        if (float.IsNaN(rot2.x))
+        Quaternion rotToTarget = Quaternion.RotateTowards(MyShip.MyTrans.rotation, Quaternion.LookRotation(toTarget, Vector3.up), 60 * Time.deltaTime);
+        if (float.IsNaN(rotToTarget.x))
         {
             return;
         }
-        MyShip.MyTrans.rotation = rot2;
+        MyShip.MyTrans.rotation = rotToTarget;
     }
 
     void LateUpdate()
